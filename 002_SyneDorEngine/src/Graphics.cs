@@ -1,5 +1,6 @@
 using System.Drawing;
 using Imaging = System.Drawing.Imaging;
+using Drawing2D = System.Drawing.Drawing2D;
 
 namespace SyneDor.Engine {
 	public class Background: BaseImage {
@@ -68,6 +69,86 @@ namespace SyneDor.Engine {
 					}
 				}
 			}
+		}
+	}
+
+	public abstract class BaseImage {
+		internal abstract Image Bitmap { get; }
+		public int Width => Bitmap.Width;
+		public int Height => Bitmap.Height;
+	}
+
+	/// <summary>
+	/// A colour as 0xAARRGGBB.
+	/// </summary>
+	public struct Color {
+		public uint ARGB;
+
+		public static implicit operator Color(uint argb) {
+			return new Color { ARGB = argb };
+		}
+	}
+
+	public class ImageData {
+		private Bitmap _Bitmap;
+
+		public static ImageData FromStream(AssetStream stream) {
+			using (stream) {
+				return new ImageData { _Bitmap = new Bitmap(stream) };
+			}
+		}
+
+		public int GetPixel(int x, int y) {
+			return _Bitmap.GetPixel(x, y).ToArgb();
+		}
+	}
+
+	public static class Graphics {
+		private static System.Drawing.Graphics target;
+		private static readonly Font font = new Font(FontFamily.GenericSansSerif, 28f, GraphicsUnit.Pixel);
+
+		public static BaseImage Screen { get; internal set; }
+
+		public static void SetTarget(BaseImage image) {
+			if (target != null) {
+				target.Dispose();
+			}
+			target = System.Drawing.Graphics.FromImage(image.Bitmap);
+			target.InterpolationMode = Drawing2D.InterpolationMode.NearestNeighbor;
+			target.PixelOffsetMode = Drawing2D.PixelOffsetMode.Half;
+		}
+
+		public static void DrawImage(BaseImage image, Vector2 position) {
+			DrawImage(image, position, new Vector2(image.Width, image.Height));
+		}
+
+		/// <summary>
+		/// Draws the image stretched to size; a negative width mirrors it, drawing it leftwards from position.
+		/// </summary>
+		public static void DrawImage(BaseImage image, Vector2 position, Vector2 size) {
+			target.DrawImage(image.Bitmap, new[] {
+				new PointF(position.X, position.Y),
+				new PointF(position.X + size.X, position.Y),
+				new PointF(position.X, position.Y + size.Y),
+			});
+		}
+
+		public static void DrawBox(Vector2 position, Vector2 size, Color color) {
+			using (var brush = new SolidBrush(toColor(color))) {
+				target.FillRectangle(brush, position.X, position.Y, size.X, size.Y);
+			}
+		}
+
+		public static void DrawText(string text, Vector2 position) {
+			target.DrawString(text, font, Brushes.Black, position.X, position.Y);
+		}
+
+		public static void Clear(Color color) {
+			target.Clear(toColor(color));
+		}
+
+		private static System.Drawing.Color toColor(Color color) {
+			return System.Drawing.Color.FromArgb((int)color.ARGB);
 		}
 	}
 }

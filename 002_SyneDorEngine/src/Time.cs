@@ -96,4 +96,33 @@ namespace SyneDor.Engine {
 			watch.Reset();
 		}
 	}
+
+	/// <summary>
+	/// Runs an action once per interval of real time, handing it how many whole intervals passed.
+	/// </summary>
+	public class IntervalAction {
+		/// <summary>
+		/// In nanoseconds.
+		/// </summary>
+		public long Interval { get; private set; }
+		private Action<int> action;
+		private Timer timer = Timer.StartNew();
+		private long done = 0;
+
+		public IntervalAction(float interval, TimeUnit unit, Action<int> action) {
+			Interval = (long)Time.Convert(interval, unit, TimeUnit.Nanosecond);
+			this.action = action;
+		}
+
+		public IntervalAction(float milliseconds, Action<int> action) : this(milliseconds, TimeUnit.Millisecond, action) {
+		}
+
+		public void Update() {
+			var count = (int)((timer.Nanoseconds - done) / Interval);
+			if (count > 0) {
+				done += count * Interval;
+				action(count);
+			}
+		}
+	}
 }
