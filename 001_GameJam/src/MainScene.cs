@@ -32,11 +32,11 @@ namespace GameJam
             ChangeBGM(0);
           
             Add(Stage = new Stage());
-            Add(Sq1 = new Squirrel(Gamepad.GetGamepad(GamepadIndex.Gamepad0), 0));
-            Add(Sq2 = new Squirrel(Gamepad.GetGamepad(GamepadIndex.Gamepad1), 1));
+            Add(Sq1 = new Squirrel(Gamepad.GetGamepad(GamepadIndex.One), 0));
+            Add(Sq2 = new Squirrel(Gamepad.GetGamepad(GamepadIndex.Two), 1));
 
             // The interval is given in milliseconds, 5000 for five seconds.
-            orbMaker = new IntervalAction(Time.Convert(5f, TimeUnit.Second, TimeUnit.MillSecond), (int d) =>
+            orbMaker = new IntervalAction(Time.Convert(5f, TimeUnit.Second, TimeUnit.Millisecond), (int d) =>
             {
                 // Works on a copy so the stage's list stays intact. Each tick puts orbs on up to
                 // two different spawn points; with only one orb spawn, only one orb appears.

@@ -94,7 +94,7 @@ namespace GameJam
                     var tile = tiles[x, y];
                     if (tile == TILE_GROUND)
                     {
-                        var f = TilesetFacing.Middle;
+                        var f = TilesetFacing.Center;
                         // Each neighbour that is not ground adds an exposed edge to the facing.
                         // Off-grid neighbours count as ground, so border tiles show no edge toward
                         // the screen edge.
