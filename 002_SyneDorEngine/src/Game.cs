@@ -45,6 +45,8 @@ namespace SyneDor.Engine {
 
 			UpdateInterval = new IntervalAction(33, TimeUnit.Millisecond, delta => {
 				Application.DoEvents();
+				if (!IsGameActive)
+					return;
 				AudioSystem.InternalUpdate();
 				Gamepad.InternalUpdate();
 				for (int i = 0; i < delta; i++) {
