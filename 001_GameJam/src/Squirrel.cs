@@ -67,9 +67,10 @@ namespace GameJam {
     /// <param name="depth">The depth of the collision (in pixels).</param>
     /// <param name="box">The other CollisionObject (in this case, a BoundingBox).</param>
     public override void OnCollision(CollisionType type, Vector2 depth, BoundingBox box) {
-      // Bullets and the other squirrel never push this one; only stage geometry does.
+      // Bullets, orbs and the other squirrel never push this one; only stage geometry does.
       if (box.Object is Bullet) return;
       if (box.Object is Squirrel) return;
+      if (box.Object is Orb) return;
 
       if (type == CollisionType.Vertical) {
         // Lands only while moving down, since positive Y is down, and while above the box's
