@@ -115,7 +115,6 @@ namespace SyneDor.Engine {
 			}
 			target = System.Drawing.Graphics.FromImage(image.Bitmap);
 			target.InterpolationMode = Drawing2D.InterpolationMode.NearestNeighbor;
-			target.PixelOffsetMode = Drawing2D.PixelOffsetMode.Half;
 		}
 
 		public static void DrawImage(BaseImage image, Vector2 position) {
@@ -126,11 +125,7 @@ namespace SyneDor.Engine {
 		/// Draws the image stretched to size; a negative width mirrors it, drawing it leftwards from position.
 		/// </summary>
 		public static void DrawImage(BaseImage image, Vector2 position, Vector2 size) {
-			target.DrawImage(image.Bitmap, new[] {
-				new PointF(position.X, position.Y),
-				new PointF(position.X + size.X, position.Y),
-				new PointF(position.X, position.Y + size.Y),
-			});
+			target.DrawImage(image.Bitmap, position.X, position.Y, size.X, size.Y);
 		}
 
 		public static void DrawBox(Vector2 position, Vector2 size, Color color) {
