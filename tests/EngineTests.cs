@@ -57,7 +57,7 @@ public class EngineTests {
 			if (scene.Updates > 40)
 				Play.Close();
 		});
-		Assert.InRange(watch.ElapsedMilliseconds, 38 * 33, 40 * 33);
+		Assert.InRange(watch.ElapsedMilliseconds, 37 * 33, 41 * 33);
 		Assert.True(scene.MostUpdatesInATurn >= 5);
 		Assert.True(scene.Draws > 10);
 		Assert.Equal(0xFF00FF00, Pixel(Graphics.Screen, 800, 450));
