@@ -77,6 +77,17 @@ public class GameTests {
 	}
 
 	[Fact]
+	public void BoxesOverlapWithADepthThatTakesTheFirstOut() {
+		var a = new BoundingBox(new Vector2(50, 50), new Vector2(20), null);
+		Vector2 depth;
+		Assert.True(BoundingBox.Intersect(a, new BoundingBox(new Vector2(65, 62), new Vector2(20), null), out depth));
+		Assert.Equal(new Vector2(5, 8), depth);
+		Assert.True(BoundingBox.Intersect(a, new BoundingBox(new Vector2(40, 45), new Vector2(20), null), out depth));
+		Assert.Equal(new Vector2(-10, -15), depth);
+		Assert.False(BoundingBox.Intersect(a, new BoundingBox(new Vector2(70, 50), new Vector2(20), null), out depth));
+	}
+
+	[Fact]
 	public void TheLeftThumbWalksUpToTheSpeedLimitAndSlowsDownAndWallsStopIt() {
 		var one = Play.Match()[0];
 		float floor = one.Position.Y;
