@@ -1,6 +1,5 @@
 using System.Drawing;
 using Imaging = System.Drawing.Imaging;
-using Drawing2D = System.Drawing.Drawing2D;
 
 namespace SyneDor.Engine {
 	public class Background: BaseImage {
@@ -114,7 +113,7 @@ namespace SyneDor.Engine {
 				target.Dispose();
 			}
 			target = System.Drawing.Graphics.FromImage(image.Bitmap);
-			target.InterpolationMode = Drawing2D.InterpolationMode.NearestNeighbor;
+			target.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
 		}
 
 		public static void DrawImage(BaseImage image, Vector2 position) {
