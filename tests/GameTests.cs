@@ -146,18 +146,20 @@ public class GameTests {
 		Assert.True(heights[0] > heights[1] && heights[1] > heights[2] && heights[2] > 100);
 	}
 
-	static void Swipe(Squirrel target) {
+	static int Swipe(Squirrel target) {
 		Play.Pads("One X LX=6000", "Two");
-		for (int i = 0; i < 6 && !target.IsHurt; i++)
+		int i = 0;
+		for (; i < 6 && !target.IsHurt; i++)
 			Play.Step();
 		Play.Pads("One", "Two");
+		return i;
 	}
 
 	[Fact]
 	public void ASwipeKnocksBackAndHurtsByTheAttackersSizeAndAKillRespawns() {
 		var squirrels = Play.Match();
 		Squirrel one = squirrels[0], two = squirrels[1];
-		two.Position = new Vector2(360, one.Position.Y);
+		two.Position = new Vector2(380, one.Position.Y);
 		Swipe(two);
 		Assert.Equal(2, two.SquirrelLifePoints);
 		Assert.True(two.Velocity.X > 0);
@@ -168,8 +170,8 @@ public class GameTests {
 		Assert.False(two.IsHurt);
 		one.SquirrelEvolution = 2;
 		two.SquirrelEXP = 90;
-		two.Position = new Vector2(one.Position.X + 60, one.Position.Y);
-		Swipe(two);
+		two.Position = new Vector2(one.Position.X + 30, one.Position.Y);
+		Assert.Equal(3, Swipe(two));
 		Assert.Equal(3, two.SquirrelLifePoints);
 		Assert.Contains(two.Position, MainScene.Stage.Spawns);
 		Assert.Equal(67, two.SquirrelEXP);

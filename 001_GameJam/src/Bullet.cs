@@ -24,6 +24,7 @@ namespace GameJam
             Velocity = vel;
 
             Position = sq.Position + Velocity * 0.5f;
+            calculateBoundingBox();
 
             // Checked with a post-decrement in OnPostCollision, so the values 2, 1 and 0 are seen
             // and the bullet is removed on the third update.
@@ -78,11 +79,6 @@ namespace GameJam
                         Resources.HitSFX.Play();
                         destroy();
                     }
-                }
-                else
-                {
-                    // Touching its own owner also removes the bullet.
-                    destroy();
                 }
             }
         }

@@ -25,6 +25,7 @@ namespace GameJam
             Position = pos;
             Sprite = new Sprite("Orb", Resources.Orb);
             BoundingSize = new Vector2(30);
+            calculateBoundingBox();
         }
 
         public override void OnCollision(CollisionType type, Vector2 depth, BoundingBox box)

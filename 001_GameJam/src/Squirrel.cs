@@ -52,6 +52,7 @@ namespace GameJam {
       // Player One spawns at P1Spawn; any other index gets P2Spawn.
       Position = gamepad.Index == GamepadIndex.One ? MainScene.Stage.P1Spawn : MainScene.Stage.P2Spawn;
       adjustBoundSize();
+      calculateBoundingBox();
     }
 
     protected override void OnStart() {
