@@ -159,8 +159,8 @@ namespace GameJam {
           CurrentSprite = SquirrelAttack;
           CurrentSprite.CurrentFrame = 0;
           // Current velocity plus 18 toward the facing side plus 2 per level, e.g. at level 1
-          // facing right adds 20 and facing left adds -16.
-          Vector2 offset = Velocity + Vector2.UnitX * ((flip ? 1 : -1) * (18) + SquirrelEvolution * (2));
+          // facing right adds 20 and facing left adds -20.
+          Vector2 offset = Velocity + Vector2.UnitX * ((flip ? 1 : -1) * (18 + SquirrelEvolution * (2)));
           Program.MainScene.Add(new Bullet(this, SquirrelEvolution + 1, offset));
         }
       }
