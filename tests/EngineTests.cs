@@ -87,6 +87,10 @@ public class EngineTests {
 		b.InternalUpdate();
 		Assert.Empty(b.Find<Thing>());
 		Assert.Equal(1, thing.Updates);
+		b.Add(thing);
+		b.Remove(thing);
+		b.InternalUpdate();
+		Assert.Empty(b.Find<Thing>());
 	}
 
 	[Fact]

@@ -41,14 +41,14 @@ namespace SyneDor.Engine {
 		}
 
 		internal void InternalUpdate() {
-			foreach (var o in removeObjects) {
-				Objects.Remove(o);
-			}
-			removeObjects.Clear();
 			foreach (var o in addObjects) {
 				Objects.Add(o);
 			}
 			addObjects.Clear();
+			foreach (var o in removeObjects) {
+				Objects.Remove(o);
+			}
+			removeObjects.Clear();
 
 			foreach (var o in Objects) {
 				o.Update();
