@@ -95,15 +95,17 @@ public class EngineTests {
 
 	[Fact]
 	public void PadsConnectPressReleaseAndDisconnectWithTheirEvents() {
-		GamepadIndex? connected = null, disconnected = null;
-		Action<Gamepad> onConnected = p => connected = p.Index, onDisconnected = p => disconnected = p.Index;
+		Gamepad connected = null;
+		GamepadIndex? disconnected = null;
+		Action<Gamepad> onConnected = p => connected = p[GamepadButton.A] == GamepadButtonState.Released ? Gamepad.GetGamepad(p.Index) : null;
+		Action<Gamepad> onDisconnected = p => disconnected = p.Index;
 		Gamepad.Connected += onConnected;
 		Gamepad.Disconnected += onDisconnected;
 		try {
 			Play.Pads("Three");
 			Gamepad.InternalUpdate();
-			Assert.Equal(GamepadIndex.Three, connected);
 			var pad = Gamepad.GetGamepad(GamepadIndex.Three);
+			Assert.Same(pad, connected);
 			Play.Pads("Three B LX=5000 LY=32767 RX=-16384 LT=255");
 			Gamepad.InternalUpdate();
 			Assert.Equal(GamepadButtonState.JustPressed, pad[GamepadButton.B]);

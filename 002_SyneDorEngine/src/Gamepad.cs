@@ -67,9 +67,6 @@ namespace SyneDor.Engine {
 		public Gamepad(Ins c) {
 			_Controller = c;
 			ConnectedCount++;
-			if (Connected != null) {
-				Connected.Invoke(this);
-			}
 			foreach (GamepadButton button in Enum.GetValues(typeof(GamepadButton))) {
 				_Buttons[button] = GamepadButtonState.Released;
 			}
@@ -84,6 +81,9 @@ namespace SyneDor.Engine {
 				var index = (GamepadIndex)controller.UserIndex;
 				if (!_Gamepads.ContainsKey(index)) {
 					_Gamepads[index] = new Gamepad(controller);
+					if (Connected != null) {
+						Connected.Invoke(_Gamepads[index]);
+					}
 				}
 			}
 		}
