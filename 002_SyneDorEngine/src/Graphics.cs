@@ -8,7 +8,9 @@ namespace SyneDor.Engine {
 
 		public Background(AssetStream stream) {
 			using (stream) {
-				_Bitmap = new Bitmap(stream);
+				using (var bitmap = new Bitmap(stream)) {
+					_Bitmap = new Bitmap(bitmap);
+				}
 			}
 		}
 
@@ -93,7 +95,9 @@ namespace SyneDor.Engine {
 
 		public static ImageData FromStream(AssetStream stream) {
 			using (stream) {
-				return new ImageData { _Bitmap = new Bitmap(stream) };
+				using (var bitmap = new Bitmap(stream)) {
+					return new ImageData { _Bitmap = new Bitmap(bitmap) };
+				}
 			}
 		}
 
