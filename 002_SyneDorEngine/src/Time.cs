@@ -14,10 +14,11 @@ namespace SyneDor.Engine {
 			return Convert(1f, source, target);
 		}
 		public static int Convert(int value, TimeUnit source, TimeUnit target) {
-			return (int)Convert((float)value, source, target);
+			return (int)Convert((long)value, source, target);
 		}
 		public static long Convert(long value, TimeUnit source, TimeUnit target) {
-			return (long)Convert((float)value, source, target);
+			var factor = Convert(source, target);
+			return factor >= 1 ? value * (long)factor : value / (long)Math.Round(1 / factor);
 		}
 		public static float Convert(float value, TimeUnit source, TimeUnit target) {
 			switch(source) {
