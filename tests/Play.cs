@@ -46,12 +46,14 @@ static class Play {
 	}
 
 	/// <summary>
-	/// Closes the game window and answers its question with reply.
+	/// Closes the game window and answers its question with reply, unless the window is gone or its
+	/// question is open already.
 	/// </summary>
 	public static void Close(string reply = "Yes") {
 		answer = reply;
-		var window = Application.OpenForms[0];
-		window.BeginInvoke((Action)window.Close);
+		var forms = Application.OpenForms.Cast<Form>().ToArray();
+		if (forms.Length == 1)
+			forms[0].BeginInvoke((Action)forms[0].Close);
 	}
 
 	public static void Main() {
