@@ -43,21 +43,25 @@ public class EngineTests {
 		var scene = new Counting();
 		Exception second = null;
 		var watch = new Stopwatch();
+		int hiddenAt = 0;
 		scene.OnUpdate = () => {
-			if (scene.Updates == 1)
-				watch.Start();
 			if (scene.Updates == 5)
 				Thread.Sleep(200);
 			if (scene.Updates == 6)
 				second = Record.Exception(() => new Game(10, 10).Begin(scene));
-			if (scene.Updates == 40)
+			if (scene.Updates == 15)
+				watch.Start();
+			if (scene.Updates == 45)
 				watch.Stop();
 		};
 		Play.Run(() => new Game(1620, 900).Begin(scene), () => {
-			if (scene.Updates > 40)
+			if (scene.Updates > 45 && hiddenAt == 0) {
+				System.Windows.Forms.Application.OpenForms[0].Hide();
+				hiddenAt = scene.Updates;
+			} else if (hiddenAt > 0 && scene.Updates > hiddenAt + 10)
 				Play.Close();
 		});
-		Assert.InRange(watch.ElapsedMilliseconds, 37 * 33, 41 * 33);
+		Assert.InRange(watch.ElapsedMilliseconds, 28 * 33, 32 * 33);
 		Assert.True(scene.MostUpdatesInATurn >= 5);
 		Assert.True(scene.Draws > 10);
 		Assert.Equal(0xFF00FF00, Pixel(Graphics.Screen, 800, 450));

@@ -27,9 +27,10 @@ static class Play {
 
 	/// <summary>
 	/// Runs begin, which stays in the game loop until the window is closed, calling tick at each turn
-	/// of a window timer; tick may Close the window.
+	/// of a window timer; tick may Close the window. A game loop that hangs ends the test run.
 	/// </summary>
 	public static void Run(Action begin, Action tick) {
+		using (new System.Threading.Timer(_ => Environment.FailFast("The game loop hung."), null, 60000, -1))
 		using (var ticker = new System.Windows.Forms.Timer { Interval = 50 })
 		using (var answerer = new System.Windows.Forms.Timer { Interval = 50 }) {
 			ticker.Tick += (o, e) => tick();

@@ -56,7 +56,7 @@ namespace SyneDor.Engine {
 					}
 				}
 				Time += delta * Engine.Time.Convert(UpdateInterval.Interval, TimeUnit.Nanosecond, TimeUnit.Millisecond);
-				if (!isRendering) {
+				if (!isRendering && Window.Visible && Window.WindowState != FormWindowState.Minimized) {
 					isRendering = true;
 					Window.Invalidate(Window.ClientRectangle);
 					Window.Update();
@@ -78,8 +78,8 @@ namespace SyneDor.Engine {
 			if (Scene.CurrentScene != null) {
 				Scene.CurrentScene.Draw();
 				Scene.CurrentScene.InternalDraw();
-				isRendering = false;
 			}
+			isRendering = false;
 		}
 	}
 
