@@ -65,8 +65,8 @@ namespace SyneDor.Engine {
 
 	public class Timer {
 		internal Stopwatch watch;
-		public long Nanoseconds { get { return (long) ((watch.ElapsedTicks * 1e+9f) / Stopwatch.Frequency); } }
-		public long Microseconds { get { return (long) ((watch.ElapsedTicks * 1e+6f) / Stopwatch.Frequency); } }
+		public long Nanoseconds { get { return (long) ((watch.ElapsedTicks * 1e+9) / Stopwatch.Frequency); } }
+		public long Microseconds { get { return (long) ((watch.ElapsedTicks * 1e+6) / Stopwatch.Frequency); } }
 		public long Miliseconds { get { return (long) watch.ElapsedMilliseconds; } }
 		public float Seconds { get { return watch.ElapsedMilliseconds * 0.001f; } }
 		public bool IsActive { get { return watch.IsRunning; } }
