@@ -94,11 +94,7 @@ namespace SyneDor.Engine {
 		private Bitmap _Bitmap;
 
 		public static ImageData FromStream(AssetStream stream) {
-			using (stream) {
-				using (var bitmap = new Bitmap(stream)) {
-					return new ImageData { _Bitmap = new Bitmap(bitmap) };
-				}
-			}
+			return new ImageData { _Bitmap = (Bitmap)new Background(stream).Bitmap };
 		}
 
 		public int GetPixel(int x, int y) {
