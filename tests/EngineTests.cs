@@ -176,7 +176,7 @@ public class EngineTests {
 	public void AssetsAreFoundByNameWithoutCaseAndWithSlashes() {
 		typeof(Program).ToString();
 		AssetStream.DiscoverAssets();
-		var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_GameJam/assets/music/fanfare.mp3");
+		var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../GameJam/assets/music/fanfare.mp3");
 		using (var stream = AssetStream.OpenStream("ConsoleApplication1.Assets.music/fanfare.MP3")) {
 			var bytes = new MemoryStream();
 			stream.CopyTo(bytes);
