@@ -2,7 +2,6 @@ using SharpDX.XInput;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ins = SharpDX.XInput.Controller;
 
 namespace SyneDor.Engine {
 	public enum GamepadIndex:uint {
@@ -50,7 +49,7 @@ namespace SyneDor.Engine {
 		public const float Deadzone = 0.18f;
 
 		private int _PreviousPacketNumber = 0;
-		private Ins _Controller;
+		private Controller _Controller;
 
 		public Vector2 LeftThumb { get; private set; }
 		public Vector2 RightThumb { get; private set; }
@@ -64,7 +63,7 @@ namespace SyneDor.Engine {
 		}
 		private Dictionary<GamepadButton, GamepadButtonState> _Buttons = new Dictionary<GamepadButton, GamepadButtonState>();
 
-		public Gamepad(Ins c) {
+		public Gamepad(Controller c) {
 			_Controller = c;
 			ConnectedCount++;
 			foreach (GamepadButton button in Enum.GetValues(typeof(GamepadButton))) {
@@ -99,7 +98,7 @@ namespace SyneDor.Engine {
 			return null;
 		}
 
-		private static IEnumerable<Ins> detectConnectedControllers() {
+		private static IEnumerable<Controller> detectConnectedControllers() {
 			var indexes = new[] {
 				UserIndex.One,
 				UserIndex.Two,
@@ -107,7 +106,7 @@ namespace SyneDor.Engine {
 				UserIndex.Four
 			};
 			foreach(var index in indexes) {
-				var con = new Ins(index);
+				var con = new Controller(index);
 				if (con.IsConnected) {
 					yield return con;
 				}
