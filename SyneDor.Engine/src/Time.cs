@@ -67,7 +67,7 @@ namespace SyneDor.Engine {
 		internal Stopwatch watch;
 		public long Nanoseconds { get { return (long) ((watch.ElapsedTicks * 1e+9) / Stopwatch.Frequency); } }
 		public long Microseconds { get { return (long) ((watch.ElapsedTicks * 1e+6) / Stopwatch.Frequency); } }
-		public long Miliseconds { get { return (long) watch.ElapsedMilliseconds; } }
+		public long Miliseconds { get { return watch.ElapsedMilliseconds; } }
 		public float Seconds { get { return watch.ElapsedMilliseconds * 0.001f; } }
 		public bool IsActive { get { return watch.IsRunning; } }
 
