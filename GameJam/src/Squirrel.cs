@@ -103,9 +103,9 @@ namespace GameJam {
         int blockY = Calc.Floor(Position.Y / 60f - 0.5f);
         Vector2 blockPos = new Vector2(blockX * 60f, blockY * 60f);
 
-        bool isBlock1Empty = MainScene.Stage.IsTile(0, blockX, blockY + 1);
-        bool isBlock2Empty = Position.X + BoundingSize.X < blockPos.X && MainScene.Stage.IsTile(1, blockX - 1, blockY + 1);
-        bool isBlock3Empty = Position.X - BoundingSize.X > blockPos.X && MainScene.Stage.IsTile(1, blockX + 1, blockY + 1);
+        bool isBlock1Empty = MainScene.Stage.IsTile(Stage.TILE_AIR, blockX, blockY + 1);
+        bool isBlock2Empty = Position.X + BoundingSize.X < blockPos.X && MainScene.Stage.IsTile(Stage.TILE_GROUND, blockX - 1, blockY + 1);
+        bool isBlock3Empty = Position.X - BoundingSize.X > blockPos.X && MainScene.Stage.IsTile(Stage.TILE_GROUND, blockX + 1, blockY + 1);
 
         // Takeoff needs no button: the jump sprite starts 10 frames from its end so only its tail
         // plays, and gravity resumes because isOnGround is cleared.

@@ -40,7 +40,7 @@ namespace GameJam {
     protected override void Draw() {
       //Back ground.
       Graphics.Clear(0xFFFFFFFF); //white background
-      Graphics.DrawImage(Resources.BackgroundTitle, Vector2.Zero, new Vector2(1620, 900));
+      Graphics.DrawImage(Resources.BackgroundTitle, Vector2.Zero, new Vector2(Program.SCREEN_RES_X, Program.SCREEN_RES_Y));
 
       //Tells players to connect their gamepads
       Graphics.DrawText("Connect two xbox controllers and press start to begin.", new Vector2(360, 680));

@@ -33,7 +33,7 @@ namespace GameJam {
       SquirrelWin.CurrentFrame = 20;
 
       Graphics.Clear(0xFFFFFFFF);
-      Graphics.DrawImage(Resources.BackgroundWin, Vector2.Zero, new Vector2(1620, 900));
+      Graphics.DrawImage(Resources.BackgroundWin, Vector2.Zero, new Vector2(Program.SCREEN_RES_X, Program.SCREEN_RES_Y));
       Graphics.DrawImage(SquirrelWin, new Vector2(840, 580), new Vector2(250, 250));
       Graphics.DrawText("Player " + Index + " Wins!", new Vector2(610, 680));
     }
