@@ -57,21 +57,21 @@ namespace GameJam
                 return;
             if (box.Object is Squirrel)
             {
-                Squirrel temp = box.Object as Squirrel;
+                Squirrel target = box.Object as Squirrel;
 
-                if (temp != Squirrel)
+                if (target != Squirrel)
                 {
-                    if (!temp.IsHurt)
+                    if (!target.IsHurt)
                     {
                         // Knockback scales the bullet velocity by 18 and adds an upward kick of
                         // 14. A bullet velocity of (2, 0) adds (36, -14) to the target.
-                        temp.Velocity += this.Velocity * 18f;
-                        temp.Velocity.Y -= 14;
-                        if (temp.TakeDamage(Squirrel, power))
+                        target.Velocity += this.Velocity * 18f;
+                        target.Velocity.Y -= 14;
+                        if (target.TakeDamage(Squirrel, power))
                         {
                             // On a kill the victim keeps 75% of its experience, truncated (90
                             // becomes 67), and the attacker gains 50.
-                            temp.SquirrelEXP = (int)(temp.SquirrelEXP * 0.75);
+                            target.SquirrelEXP = (int)(target.SquirrelEXP * 0.75);
                             Squirrel.SquirrelEXP += 50;
                             if (Squirrel.SquirrelEvolution == 2)
                                 Squirrel.UberKill++;

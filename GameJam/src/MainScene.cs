@@ -22,7 +22,7 @@ namespace GameJam
 
         public static Stage Stage { get; private set; }
 
-        public static readonly Color C_SKY = (Color)0xFF3366FF;
+        public static readonly Color C_SKY = 0xFF3366FF;
 
         protected override void Start()
         {
@@ -41,14 +41,14 @@ namespace GameJam
                 // Works on a copy so the stage's list stays intact. Each tick puts orbs on up to
                 // two different spawn points; with only one orb spawn, only one orb appears.
                 List<Vector2> spawns = new List<Vector2>(Stage.OrbSpawns);
-                Vector2 temp = Calc.Random.Choose(spawns.ToArray());
-                Add(new Orb(temp));
-                spawns.Remove(temp);
+                Vector2 spawn = Calc.Random.Choose(spawns.ToArray());
+                Add(new Orb(spawn));
+                spawns.Remove(spawn);
                 if (spawns.Count > 0)
                 {
-                    temp = Calc.Random.Choose(spawns.ToArray());
-                    Add(new Orb(temp));
-                    spawns.Remove(temp);
+                    spawn = Calc.Random.Choose(spawns.ToArray());
+                    Add(new Orb(spawn));
+                    spawns.Remove(spawn);
                 }
             });
         }

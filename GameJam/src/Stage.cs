@@ -106,7 +106,6 @@ namespace GameJam
                             f |= TilesetFacing.Top;
                         if (!IsTile(tile, x, y + 1))
                             f |= TilesetFacing.Bottom;
-                        var img = Resources.Tileset0.GetTile(f);
                         Graphics.DrawImage(Resources.Tileset0.GetTile(f), new Vector2(x, y) * 60f, Vector2.One * 60f);
                     }
                 }
